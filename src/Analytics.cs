@@ -1,11 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// All state is static, so every Tracker instance reads and writes the same counters through these
+/// All state is static, so every Analytics instance reads and writes the same counters through these
 /// properties.
 /// </summary>
-public class Tracker : MonoBehaviour
+public class Analytics : MonoBehaviour
 {
+	internal static Analytics Instance;
+
 	// Datamine variables
 	static bool bNewPlayer;					// Is this the first time the player has played?
 	static bool bGameStarted;				// Is the tutorial complete and is the game running?
@@ -19,7 +21,6 @@ public class Tracker : MonoBehaviour
 	
 	public bool SessionEnded{ get { return bSessionEnded; } set {bSessionEnded = value;}}
 	public bool NewPlayer{ get { return bNewPlayer; } set {bNewPlayer = value;}}
-	public bool GameStarted{ get { return bGameStarted; } set {bGameStarted = value;}}
 	public int GamesPlayed{ get { return nGamesPlayed; } set {nGamesPlayed = value;}}
 	public int SkipButtonPressed{ get { return nSkipButtonPressed; } set {nSkipButtonPressed = value;}}
 	public int KeysEarned{ get { return nKeysEarned; } set {nKeysEarned= value;}}
@@ -67,9 +68,34 @@ public class Tracker : MonoBehaviour
 
 	public bool GameHasBeenStarted() { return bGameStarted; }
 
+	public void GameStarted()
+	{
+		bGameStarted = true;
+		nGamesPlayed++;
+	}
+
+	public void GameCompleted() { bGameStarted = false; }
+
+	public void NewPlayerHitSkipButton() { nSkipButtonPressed++; }
+
+	public void KeyEarned() { nKeysEarned++; }
+
+	public void KeyUsed() { nKeysUsed++; }
+
+	public void PurchaseKeysButtonHit() { nKeyPurchaseMenuViewed++; }
+
 	// Use this for initialization
 	void Awake()
 	{
+		// Only the first instance survives scene loads, as with OpenFeintController.
+		if(Instance != null)
+		{
+			Destroy(gameObject);
+			return;
+		}
+		Instance = this;
+		DontDestroyOnLoad(this);
+
 		// Check the PlayerPrefs data to see if the player has played before
 		int bFirstTime = PlayerPrefs.GetInt("IsThisTheFirstTimeTheGameHasBeenRan",-1);
 		// The -1 default means the key has never been written on this device.
