@@ -80,12 +80,11 @@ public static class Scene
 		}
 
 		// Rules: the how-to-play plane over the whole menu, hidden until Rules. Its Next and Prev
-		// are drawn on it; only their colliders are switched.
+		// are touch areas drawn on it.
 		GameObject goRules = Make("Tutorial", null, new Vector3(100, 10, 0), 20, 12);
-		Make("Next", goRules, new Vector3(107, 11, -5), 3, 1.5f);
-		Make("Prev", goRules, new Vector3(93, 11, -5), 3, 1.5f);
+		Make("Next", goRules, new Vector3(107, 11, -5), 3, 1.5f, false);
+		Make("Prev", goRules, new Vector3(93, 11, -5), 3, 1.5f, false);
 		Hide(goRules);
-		GameObject.Find("Next").renderer.enabled = GameObject.Find("Prev").renderer.enabled = true;
 
 		// Options, under the menu buttons until these slide away.
 		Make("OptionsButtons", null, new Vector3(105, 2, -1), 8, 10, true, false);
@@ -101,6 +100,8 @@ public static class Scene
 
 	private static void BuildCity()
 	{
+		// The ground under the whole play screen, so that a touch always lands on something.
+		Make("Ground", null, new Vector3(0, -1, -8), 60, 36);
 		Make("City", null, new Vector3(0, 0, -2), 16, 20);
 		for (int x = 0; x <= 4; ++x)
 		{
@@ -223,7 +224,7 @@ public static class Scene
 		Hide(goAds);
 
 		GameObject goOver = Make("GameOverPlane", null, new Vector3(0, 18, -8), 30, 20, true, false);
-		Make("GameOverButton", goOver, new Vector3(0, 19, -15), 10, 3);
+		Make("GameOverButton", goOver, new Vector3(-20, 19, -20), 10, 3, false);
 		Hide(goOver);
 		GameObject goFireman = Make("Fireman", null, new Vector3(-18, 17, -8));
 		goFireman.AddComponent<Animation>();
@@ -238,19 +239,19 @@ public static class Scene
 			Make(arrChoices[i], goChoice, new Vector3(-60 + (i % 2 == 0 ? -22 : 22), 21, i < 2 ? -20 : 4), 8, 4);
 		}
 		Hide(goChoice);
-		GameObject goResults = Make("ChoicePlaneBackground", null, new Vector3(60, 19, -8));
+		GameObject goResults = Make("ChoicePlaneBackground", null, new Vector3(60, 19, -8), 50, 30, true, false);
 		for (int i = 1; i <= 10; ++i)
 		{
-			Make(i + ".", goResults, new Vector3(48, 20, 5 - 1.6f * i), 2, 1, true, false, "ResultNumbering");
+			Hide(Make(i + ".", goResults, new Vector3(48, 20, 5 - 1.6f * i), 2, 1, true, false, "ResultNumbering"));
 			Make(i.ToString("00") + "s", goResults, new Vector3(52, 20, 5 - 1.6f * i), 4, 1, true, false).AddComponent<TextMesh>();
 		}
 		string[] arrResults = { "FinalScore", "CitizensSaved", "FiresExtinguished" };
 		for (int i = 0; i < 3; ++i)
 		{
-			Make(arrResults[i] + "Label", goResults, new Vector3(64, 20, 2 - 4 * i), 8, 1, true, false, "ResultScoreText");
-			Make(arrResults[i], goResults, new Vector3(70, 20, 2 - 4 * i), 4, 1, true, false).AddComponent<TextMesh>();
+			Hide(Make(arrResults[i] + "Label", goResults, new Vector3(64, 20, 2 - 4 * i), 8, 1, true, false, "ResultScoreText"));
+			Hide(Make(arrResults[i], goResults, new Vector3(70, 20, 2 - 4 * i), 4, 1, true, false));
+			GameObject.Find(arrResults[i]).AddComponent<TextMesh>();
 		}
-		Hide(goResults);
 
 		// Tutorial screens, hidden until MainGameScript asks for them; each is its own button.
 		int[] arrScreens = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 18 };
@@ -268,7 +269,7 @@ public static class Scene
 	private static void BuildPrefabs(MainGameScript _Game)
 	{
 		GameObject goDie = GameObject.CreatePrefab("Die");
-		AnimationClip roll = Slide(4, 4);
+		AnimationClip roll = new AnimationClip();
 		roll.SetCurve("", typeof(Transform), "localPosition.y", AnimationCurve.Linear(0, 4, 0.5f, 4));
 		goDie.AddComponent<Animation>().AddClip(roll, "Roll");
 		Make("DieFace", goDie, new Vector3(0, 0.2f, 0), 4, 4, true, false);

@@ -3293,6 +3293,7 @@ public class MainGameScript : MonoBehaviour
 
 	void ResetGame()
 	{
+		PlayerPrefs.SetString("prefsWritten", "false");
 		GameObject.Find("MenuManager").GetComponent<MenuManger>().SetLoadGame(true);
 		Application.LoadLevel("Fire and Dice");
 	}

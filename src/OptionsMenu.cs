@@ -223,8 +223,9 @@ public class OptionsMenu : MonoBehaviour {
 		if(creditsRect2.y + creditsRect2.height < 0)
 			fCreditsOffset = 0;
 		
-		// An invisible full-screen button, so any tap closes the credits the same way Escape does.
-		if( Button(null, null, new Rect(0,0,Screen.width,Screen.height), true, "", TextAnchor.MiddleCenter))
+		// An invisible full-screen button, so any later tap closes the credits the same way Escape
+		// does; the tap that opened them is not taken.
+		if( Time.frameCount > nFrameStart + 1 && Button(null, null, new Rect(0,0,Screen.width,Screen.height), true, "", TextAnchor.MiddleCenter))
 		{
 			Lumos.Event("Time spent viewing credits", fTimeSpentViewingCredits);		
 			fTimeSpentViewingCredits = 0;
@@ -294,6 +295,7 @@ public class OptionsMenu : MonoBehaviour {
 					Lumos.Event("Options -> Credits");
 					
 					bCredits = true;
+					nFrameStart = Time.frameCount;
 					
 					// Shifted back by the same amount when the credits close.
 					GameObject.Find("MenuBackground").transform.position += new Vector3(0,5,0);

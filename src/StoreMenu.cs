@@ -123,4 +123,31 @@ public class StoreMenu : MonoBehaviour {
 	{
 		nPurchaseState = 0;
 	}
+	
+	/// <summary>
+	/// The billing service's answer to a paid purchase: credits the product's keys and returns
+	/// the shop to accepting taps.
+	/// </summary>
+	void PurchaseComplete(string _ProductID)
+	{
+		switch(_ProductID)
+		{
+		case "fad_key_7":
+			GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(7);
+			break;
+			
+		case "fad_key_50":
+			GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(50);
+			break;
+			
+		case "fad_key_250":
+			GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(250);
+			break;
+			
+		case "fad_key_1000":
+			GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(1000);
+			break;
+		}
+		nPurchaseState = 0;
+	}
 }

@@ -166,7 +166,8 @@ namespace UnityEngine
 		}
 
 		// Active scene objects with an enabled renderer seen by the main camera, or an enabled GUI
-		// texture, at their screen point (origin bottom-left).
+		// texture, at their screen point (origin bottom-left). An object with no renderer but an
+		// enabled box collider is a touch area drawn as part of what lies under it, and counts too.
 		private static List<Sight> VisibleObjects()
 		{
 			List<Sight> lVisible = new List<Sight>();
@@ -175,14 +176,14 @@ namespace UnityEngine
 			{
 				GUITexture gtTexture = goObject.GetComponent<GUITexture>();
 				Renderer rRenderer = goObject.renderer;
+				BoxCollider bcBox = goObject.GetComponent<BoxCollider>();
 				Vector3 v3Screen;
 				if (gtTexture != null && gtTexture.enabled)
 				{
 					v3Screen = gtTexture.ScreenCenter;
 				}
-				else if (rRenderer != null && rRenderer.enabled && cMain != null)
+				else if (((rRenderer != null && rRenderer.enabled) || (rRenderer == null && bcBox != null && bcBox.enabled)) && cMain != null)
 				{
-					BoxCollider bcBox = goObject.GetComponent<BoxCollider>();
 					v3Screen = cMain.WorldToScreenPoint(bcBox != null ? bcBox.WorldCenter : goObject.transform.position);
 					if (v3Screen.z < 0)
 					{
@@ -211,7 +212,8 @@ namespace UnityEngine
 			return "\"" + szText.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n") + "\"";
 		}
 
-		// Prints the screen: camera, visible objects, the GUI drawn last frame and the sounds playing.
+		// Prints the screen: camera, visible objects and touch areas, the GUI drawn last frame and the
+		// sounds playing.
 		private static void Show()
 		{
 			Camera cMain = Camera.main;
@@ -219,7 +221,7 @@ namespace UnityEngine
 			foreach (Sight sSight in VisibleObjects())
 			{
 				GameObject goObject = sSight.goObject;
-				string szLine = "  object " + goObject.name + " at (" + Math.Round(sSight.v3Screen.x) + ", " + Math.Round(Screen.height - sSight.v3Screen.y) + ")";
+				string szLine = (goObject.renderer == null && goObject.GetComponent<GUITexture>() == null ? "  area " : "  object ") + goObject.name + " at (" + Math.Round(sSight.v3Screen.x) + ", " + Math.Round(Screen.height - sSight.v3Screen.y) + ")";
 				TextMesh tmText = goObject.GetComponent<TextMesh>();
 				if (tmText != null)
 				{
