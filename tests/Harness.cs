@@ -128,6 +128,28 @@ public abstract class Harness : IDisposable
 		return Get<object>(Get<Array>(Game, "arrGameMap").GetValue(nX, nY), szField);
 	}
 
+	protected static void SetBlock(int nX, int nY, MainGameScript.eBuildingState eState, int nFireHP, int nRoundBecameLarge = int.MaxValue)
+	{
+		Array arrMap = Get<Array>(Game, "arrGameMap");
+		object oBlock = arrMap.GetValue(nX, nY);
+		Set(oBlock, "eState", eState);
+		Set(oBlock, "nFireHP", nFireHP);
+		Set(oBlock, "nRoundBecameLargeFire", nRoundBecameLarge);
+		arrMap.SetValue(oBlock, nX, nY);
+	}
+
+	protected static object Call(object oTarget, string szMethod, params object[] arrArgs)
+	{
+		return oTarget.GetType().GetMethod(szMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(oTarget, arrArgs);
+	}
+
+	protected static void SetInventory(string szField, int nValue)
+	{
+		object oInventory = Get<object>(Game, "tPlayerInventory");
+		Set(oInventory, szField, nValue);
+		Set(Game, "tPlayerInventory", oInventory);
+	}
+
 	protected static int Inventory(string szField)
 	{
 		return Get<int>(Get<object>(Game, "tPlayerInventory"), szField);

@@ -153,18 +153,16 @@ public class JobTests : Harness
 	}
 
 	[Fact]
-	public void GameOver_SubmitsTheScoreKeepsTheTopTenAndTheTrialPromptLeadsToAFreshGame()
+	public void GameOver_SubmitsTheScoreKeepsTheTopTenAndRescueAgainAfterAMenuVisitStartsAFreshGame()
 	{
 		NewGame(29, "s01=500", "s02=5");
 		LockAllAndPlay();
-		Array arrMap = Get<Array>(Game, "arrGameMap");
+		Do("tap MenuButton", "wait 0.1", "tap Resume", "wait 0.1");
 		for (int x = 0; x < 4; ++x)
 		{
 			for (int y = 0; y < 4; ++y)
 			{
-				object oBlock = arrMap.GetValue(x, y);
-				Set(oBlock, "eState", MainGameScript.eBuildingState.FIRE_L);
-				arrMap.SetValue(oBlock, x, y);
+				SetBlock(x, y, MainGameScript.eBuildingState.FIRE_L, 10);
 			}
 		}
 		EndRound();
@@ -189,6 +187,7 @@ public class JobTests : Harness
 		Assert.Equal(0, Game.nTurnCount);
 		Assert.Equal(0, Game.nPlayerScore);
 		Assert.Equal(4, Game.nNumDie);
+		Assert.Single(Get<IList>(Game, "lFiretrucks"));
 		Assert.Equal(MainGameScript.eTurnPhase.DICE, Get<MainGameScript.eTurnPhase>(Game, "eCurrPhase"));
 	}
 
