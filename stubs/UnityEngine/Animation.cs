@@ -145,7 +145,7 @@ namespace UnityEngine
 		{
 			this.acClip = acClip;
 			this.szName = szName;
-			wrapMode = acClip.wrapMode == WrapMode.Default ? WrapMode.Once : acClip.wrapMode;
+			wrapMode = WrapMode.Once;
 		}
 
 		public WrapMode wrapMode { get; set; }
@@ -161,8 +161,6 @@ namespace UnityEngine
 		}
 
 		internal List<Binding> lBindings = new List<Binding>();
-
-		public WrapMode wrapMode { get; set; }
 
 		// The time of the last key over all curves.
 		public float length

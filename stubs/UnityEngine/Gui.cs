@@ -92,11 +92,6 @@ namespace UnityEngine
 			Record("Box", position, text, skin.box);
 		}
 
-		public static void Label(Rect position, string text)
-		{
-			Record("Label", position, text, skin.label);
-		}
-
 		public static bool Button(Rect position, string text)
 		{
 			return Hit(Record("Button", position, text, skin.button));
@@ -164,7 +159,6 @@ namespace UnityEngine
 	{
 		public GUIStyle box { get; set; } = new GUIStyle();
 		public GUIStyle button { get; set; } = new GUIStyle();
-		public GUIStyle label { get; set; } = new GUIStyle();
 	}
 
 	public class GUIStyle
@@ -173,7 +167,6 @@ namespace UnityEngine
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 		public bool wordWrap { get; set; }
 		public Font font { get; set; }
-		public int fontSize { get; set; }
 	}
 
 	public class GUIStyleState

@@ -82,11 +82,6 @@ namespace UnityEngine
 		// Equal when closer than the engine's tolerance.
 		public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
 		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-		}
 	}
 
 	public struct Quaternion
@@ -189,11 +184,6 @@ namespace UnityEngine
 		{
 			return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
 		}
-
-		public bool Contains(Vector3 point)
-		{
-			return Contains((Vector2)point);
-		}
 	}
 
 	public struct Ray
@@ -256,16 +246,6 @@ namespace UnityEngine
 		}
 
 		public static float value { get { return (float)Generator.NextDouble(); } }
-
-		public static int Range(int min, int max)
-		{
-			return max > min ? Generator.Next(min, max) : min;
-		}
-
-		public static float Range(float min, float max)
-		{
-			return min + (float)Generator.NextDouble() * (max - min);
-		}
 	}
 
 	public enum KeyCode
