@@ -18,8 +18,9 @@ public static class Scene
 	public static void Build()
 	{
 		// Managers
-		Make("Global Manager").AddComponent<Global>();
-		GameObject.Find("Global Manager").AddComponent<FullVersionPrompt>().enabled = false;
+		GameObject goGlobal = Make("Global Manager");
+		goGlobal.AddComponent<Global>();
+		goGlobal.AddComponent<FullVersionPrompt>().enabled = false;
 		Make("MenuScreen", null, Vector3.zero, 0, 0, false, false, "Menu").AddComponent<Menu>();
 		Make("OptionsScreen", null, Vector3.zero, 0, 0, false, false, "Options").AddComponent<Options>();
 		Make("GameScreen", null, Vector3.zero, 0, 0, false, false, "Game").AddComponent<Game>();
@@ -32,9 +33,9 @@ public static class Scene
 		{
 			audio.arrClips[i] = new AudioClip(arrSounds[i], i == 0 ? 60f : 1f);
 		}
-		Camera(Make("MenuCamera", null, new Vector3(100, 50, 0)), 6, true);
-		Camera(Make("OptionsCamera", null, new Vector3(100, 50, 0)), 6, false);
-		Camera(Make("GameplayCamera", null, new Vector3(0, 50, -8)), 17, true);
+		AddCamera(Make("MenuCamera", null, new Vector3(100, 50, 0)), 6, true);
+		AddCamera(Make("OptionsCamera", null, new Vector3(100, 50, 0)), 6, false);
+		AddCamera(Make("GameplayCamera", null, new Vector3(0, 50, -8)), 17, true);
 
 		BuildMenu();
 		BuildCity();
@@ -287,7 +288,6 @@ public static class Scene
 		Make("TruckSelection", _Game.prefabTruckIdentifier, new Vector3(0, 0.8f, -1.2f), 1, 1, true, false);
 		_Game.prefabBuildingInfo = Prefab("BuildingInfo", new Vector3(0, 1, 1.5f));
 		Make("BuildingInfoText", _Game.prefabBuildingInfo, new Vector3(0, 1.1f, 1.5f), 1, 1, true, false).AddComponent<TextMesh>();
-		_Game.prefabFog = Prefab("Fog", Vector3.zero);
 		_Game.prefabWaterEffect = Prefab("WaterEffect", new Vector3(0, 1, 0));
 		_Game.prefabWaterEffect.AddComponent<Selfdestroy>();
 		_Game.prefabWaterStreamEffects = new GameObject[5];
@@ -349,7 +349,7 @@ public static class Scene
 		return goMover;
 	}
 
-	private static void Camera(GameObject _goCamera, float _fSize, bool _bMain)
+	private static void AddCamera(GameObject _goCamera, float _fSize, bool _bMain)
 	{
 		Camera camera = _goCamera.AddComponent<Camera>();
 		camera.orthographicSize = _fSize;

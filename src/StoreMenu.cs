@@ -130,24 +130,26 @@ public class StoreMenu : MonoBehaviour {
 	/// </summary>
 	void PurchaseComplete(string _ProductID)
 	{
+		int nKeys = 0;
 		switch(_ProductID)
 		{
 		case "fad_key_7":
-			GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(7);
+			nKeys = 7;
 			break;
 			
 		case "fad_key_50":
-			GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(50);
+			nKeys = 50;
 			break;
 			
 		case "fad_key_250":
-			GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(250);
+			nKeys = 250;
 			break;
 			
 		case "fad_key_1000":
-			GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(1000);
+			nKeys = 1000;
 			break;
 		}
+		GameObject.Find("SceneManager").GetComponent<MainGameScript>().PurchaseKeys(nKeys);
 		nPurchaseState = 0;
 	}
 }
