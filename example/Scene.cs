@@ -101,8 +101,6 @@ public static class Scene
 
 	private static void BuildCity()
 	{
-		// The ground under the whole play screen, so that a touch always lands on something.
-		Make("Ground", null, new Vector3(0, -1, -8), 60, 36);
 		Make("City", null, new Vector3(0, 0, -2), 16, 20);
 		for (int x = 0; x <= 4; ++x)
 		{

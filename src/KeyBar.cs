@@ -35,6 +35,7 @@ public class KeyBar : MonoBehaviour
 	private GameObject goKeyAwardPopUp;
 
 	private bool bAwardVisible;
+	private bool bResetting;
 	private bool bMouseState;
 	private bool bMouseStatePrevFrame;
 
@@ -133,7 +134,13 @@ public class KeyBar : MonoBehaviour
 		GameObject.Find ("SoundManager").GetComponent<AudioManager> ().PlaySound (AudioManager.eSounds.SOUND_HEROPOINTS,1.0f,0,false);
 		
 		// Overflow is split off. For example, at 8 points adding 5 applies 2 now and queues 3
-		// until the bar resets. Each call overwrites the queue.
+		// until the bar resets. While a full bar is still resetting, all of it is queued.
+		if (bResetting)
+		{
+			nPointsQueued += _Amount;
+			return;
+		}
+
 		if (nProgress + _Amount > INT_BAR_MAX)
 		{
 			int _Temp = (INT_BAR_MAX - nProgress);
@@ -156,6 +163,7 @@ public class KeyBar : MonoBehaviour
 
 		if (nProgress >= INT_BAR_MAX)
 		{
+			bResetting = true;
 			StartCoroutine (AnimateProgressBar (fMAX,true));
 		}
 
@@ -188,6 +196,7 @@ public class KeyBar : MonoBehaviour
 		
 		if (_ResetBar)
 		{
+			bResetting = false;
 			UnlockKey ();
 			nProgress = 0;
 			goProgressBarTxt.GetComponent<TextMesh>().text = "Hero Points           " + 0.ToString() + "/10";

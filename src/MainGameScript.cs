@@ -1413,10 +1413,9 @@ public class MainGameScript : MonoBehaviour
 					{
 						if (nTurnCount <= 10)
 						{
-							// This continue restarts the while loop with new coordinates. Through
-							// round 10 a small fire is never grown by a new spawn, so a fresh cell
-							// is drawn instead.
-							continue;
+							// Through round 10 a small fire is never grown by a new spawn, so a
+							// fresh cell is drawn after the exit check below.
+							break;
 						}
 						MakeFire(randX, randY, false);
 						if (arrGameMap[randX,randY].nNumTrucksHere > 0 &&  arrGameMap[randX,randY].goBlockInfo == null)
@@ -1436,9 +1435,9 @@ public class MainGameScript : MonoBehaviour
 					} break;
 				}
 
-				// A large-fire cell matches no case above, so the loop rolls again. This all-large
-				// check is the only exit when every cell is large. Without it the loop would never
-				// end.
+				// A large-fire cell matches no case above, so the loop rolls again. This check is
+				// the only exit when no cell can take a new fire: every cell is large, or through
+				// round 10 every cell burns. Without it the loop would never end.
 				bool bLargeFiresEverywhere = true;
 				for (int y = 0; y < 4; ++y)
 				{
@@ -1447,7 +1446,7 @@ public class MainGameScript : MonoBehaviour
 
 					for (int x = 0; x < 4; ++x)
 					{
-						if (arrGameMap[x,y].eState != eBuildingState.FIRE_L)
+						if (arrGameMap[x,y].eState != eBuildingState.FIRE_L && (nTurnCount > 10 || arrGameMap[x,y].eState == eBuildingState.NONE))
 						{
 							bLargeFiresEverywhere = false;
 							break;
@@ -2050,7 +2049,7 @@ public class MainGameScript : MonoBehaviour
 							int X = tSelectedFiretruck.nX;
 							int Y = tSelectedFiretruck.nY;
 
-							if (arrGameMap[X,Y].nFireHP > 0 && tPlayerInventory.nNumWater > 0)
+							if (Y < 4 && arrGameMap[X,Y].nFireHP > 0 && tPlayerInventory.nNumWater > 0)
 							{
 								ExtinguishFire();
 								if (tPlayerInventory.nNumWater <= 0)
@@ -2727,7 +2726,7 @@ public class MainGameScript : MonoBehaviour
 				tDieSet[i].goDie.transform.GetChild(1).renderer.material.color = new Color(0.5f, 0.5f, 0.5f, 0);
 				tDieSet[i].nRoundLocked = -1;
 				tDieSet[i].goDie.animation.Play();
-				tDieSet[i].nVal = 1 + (int)(UnityEngine.Random.value * 60.0f / 10.0f);
+				tDieSet[i].nVal = 1 + (int)(UnityEngine.Random.value * 5.999f);
 			}
 			else
 			{
@@ -2761,7 +2760,7 @@ public class MainGameScript : MonoBehaviour
 				tDieSet[i].nRoundLocked = -1;
 				tDieSet[i].goDie.animation.Play("Roll");
 				tDieSet[i].goDie.animation["Roll"].wrapMode = WrapMode.Loop;
-				tDieSet[i].nVal = 1 + (int)(UnityEngine.Random.value * 60.0f / 10.0f);
+				tDieSet[i].nVal = 1 + (int)(UnityEngine.Random.value * 5.999f);
 			}
 			else
 			{
@@ -2799,7 +2798,7 @@ public class MainGameScript : MonoBehaviour
 		die.goDie.transform.GetChild(1).renderer.material.color = new Color(0.5f, 0.5f, 0.5f, 0);
 		die.nRoundLocked = -1;
 		die.goDie.animation.Play();
-		die.nVal = 1 + (int)(UnityEngine.Random.value * 60.0f / 10.0f);
+		die.nVal = 1 + (int)(UnityEngine.Random.value * 5.999f);
 	}
 
 	void ShowDie(int index)
@@ -2936,11 +2935,11 @@ public class MainGameScript : MonoBehaviour
 			lFiretrucks[i].bIdentifierUsingOffset = false;
 
 			float fAllowableDistanceFromWaypoint = this.fAllowableDistanceFromWaypoint;
-			// Below 30 FPS the arrival tolerance is raised toward 1 as FPS goes up. For example,
-			// at 15 FPS it is 0.15 + 0.85 * 0.5 = 0.575.
+			// Below 30 FPS the arrival tolerance is raised toward 1 as FPS goes down. For example,
+			// at 15 FPS it is 0.15 + 0.85 * 0.5 = 0.575, and at 3 FPS 0.15 + 0.85 * 0.9 = 0.915.
 			if (FPSSingleton.Instance.FPS < 30)
 			{
-				fAllowableDistanceFromWaypoint = this.fAllowableDistanceFromWaypoint + (1.0f - this.fAllowableDistanceFromWaypoint) * (FPSSingleton.Instance.FPS / 30.0f);
+				fAllowableDistanceFromWaypoint = this.fAllowableDistanceFromWaypoint + (1.0f - this.fAllowableDistanceFromWaypoint) * (1.0f - FPSSingleton.Instance.FPS / 30.0f);
 			}
 
 			// Trucks move along x first, then along z, so every step is axis-aligned.
@@ -3463,6 +3462,7 @@ public class MainGameScript : MonoBehaviour
 		{
 			for (int x = 0; x < 4; ++x)
 			{
+				arrGameMap[x, y].Init(prefabWaterStreamEffects.Length);
 				arrGameMap[x, y].nFireHP = PlayerPrefs.GetInt("arrGameMap" + x.ToString() + y.ToString() + "nFireHP");
 				arrGameMap[x, y].nRoundBecameLargeFire = PlayerPrefs.GetInt("arrGameMap" + x.ToString() + y.ToString() + "nRoundBecameLargeFire");
 
@@ -3480,7 +3480,7 @@ public class MainGameScript : MonoBehaviour
 				{
 					arrGameMap[x, y].eState = eBuildingState.FIRE_L;
 				}
-				arrGameMap[x, y].v3CenterPosition = GameObject.Find("Waypoint Bldg " + y.ToString() + " " + x.ToString()).GetComponent<AutoWayPoint>().Position;
+				arrGameMap[x, y].v3CenterPosition = GameObject.Find("Waypoint Bldg " + x.ToString() + " " + y.ToString()).GetComponent<AutoWayPoint>().Position;
 				arrGameMap[x, y].v3CenterPosition.y = 0;
 
 				Vector3 fireArea = arrGameMap[x, y].v3CenterPosition + new Vector3(UnityEngine.Random.value * v2AllowableFireSpawnArea.x - v2AllowableFireSpawnArea.x * 0.5f, 0,
@@ -3504,12 +3504,12 @@ public class MainGameScript : MonoBehaviour
 		nNumDie = 0;
 		for (int i = 0; i < nTempDie; ++i)
 		{
-			AddDie();
+			AddDieNoGraphic();
 			tDieSet[i].nVal			 = PlayerPrefs.GetInt("die" + i.ToString() + "nVal");
 			tDieSet[i].nLocked		 = PlayerPrefs.GetInt("die" + i.ToString() + "nLocked");
 			tDieSet[i].nRoundLocked  = PlayerPrefs.GetInt("die" + i.ToString() + "nRoundLocked");
 
-			if (eCurrPhase == eTurnPhase.DICE)
+			if ((eTurnPhase)PlayerPrefs.GetInt("turnPhase") == eTurnPhase.DICE)
 			{
 				tDieSet[i].goDie.transform.GetChild(0).GetComponent<MeshRenderer>().enabled = true;
 				tDieSet[i].goDie.transform.GetChild(0).GetComponent<MeshRenderer>().renderer.material.color = new Color(1, 1, 1, 1);
@@ -3571,6 +3571,7 @@ public class MainGameScript : MonoBehaviour
 			}
 			if (tTruck.nY < 4)
 			{
+				arrGameMap[tTruck.nX, tTruck.nY].nNumTrucksHere += 1;
 				arrGameMap[tTruck.nX, tTruck.nY].goBlockInfo = Instantiate(prefabBuildingInfo, tTruck.v3position + v3prefabBuildingInfo, Quaternion.identity) as GameObject;
 				arrGameMap[tTruck.nX, tTruck.nY].goBlockInfo.GetComponentInChildren<TextMesh>().text = arrGameMap[tTruck.nX, tTruck.nY].nFireHP.ToString();
 			}
@@ -4190,7 +4191,7 @@ public class MainGameScript : MonoBehaviour
 								{ 
                                     if (hitInfo.collider == tDieSet[i].goDie.transform.GetChild(2).transform.GetComponent<BoxCollider>() )
 									{
-										if (tDieSet[i].nLocked == 1 && tDieSet[i].nRoundLocked != nDieRollCount || nTotalLocked == nNumDie || (listOfUnlocked.Count == 1 && i == listOfUnlocked[0]))
+										if (tDieSet[i].nLocked == 1 && (tDieSet[i].nRoundLocked != nDieRollCount || nTotalLocked == nNumDie || (listOfUnlocked.Count == 1 && i == listOfUnlocked[0])))
 										{
 											GameObject.Find("SoundManager").GetComponent<AudioManager>().PlaySound(AudioManager.eSounds.SOUND_LOCK, 1f, 0, false);
 											tDieSet[i].goDie.GetComponentInChildren<LockAnim>().ResetRotation();

@@ -481,17 +481,17 @@ public class MenuManger : MonoBehaviour {
         GameObject buttons3 = GameObject.Find("SendFeedback");
 		GameObject MenuLockIcon = GameObject.Find("MenuLockIcon");
 		
-        buttons1.renderer.material.color = new Color(1, 1, 1, buttons1.renderer.material.color.a + Time.deltaTime);
-        buttons2.renderer.material.color = new Color(1, 1, 1, buttons2.renderer.material.color.a + Time.deltaTime);
-        buttons3.renderer.material.color = new Color(1, 1, 1,  buttons3.renderer.material.color.a + Time.deltaTime);
-		
-		if(!Version.FullVersion)
-		{
-			MenuLockIcon.renderer.material.color = new Color(1, 1, 1, MenuLockIcon.renderer.material.color.a + Time.deltaTime);
-		}
-		
-        if (buttons1.renderer.material.color.a < 1.0f )
+        while (buttons1.renderer.material.color.a < 1.0f )
         {
+            buttons1.renderer.material.color = new Color(1, 1, 1, buttons1.renderer.material.color.a + Time.deltaTime);
+            buttons2.renderer.material.color = new Color(1, 1, 1, buttons2.renderer.material.color.a + Time.deltaTime);
+            buttons3.renderer.material.color = new Color(1, 1, 1,  buttons3.renderer.material.color.a + Time.deltaTime);
+		
+			if(!Version.FullVersion)
+			{
+				MenuLockIcon.renderer.material.color = new Color(1, 1, 1, MenuLockIcon.renderer.material.color.a + Time.deltaTime);
+			}
+		
             yield return null;
         }
 

@@ -38,7 +38,7 @@ public class Newspaper : MonoBehaviour {
     {
         bMoved = false;
 
-        if (((main.BitFieldTutorial & 0x800) == 0) && main.bTutorialUp)
+        while (((main.BitFieldTutorial & 0x800) == 0) && main.bTutorialUp)
         {
             yield return null;
         }

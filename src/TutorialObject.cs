@@ -57,6 +57,7 @@ public class TutorialObject : MonoBehaviour
 		// On mouse press
 		if(bMouseState && !bMouseStatePrevFrame)
 		{
+			bool bDismissed = false;
 			// Get the positioning of the tutorial screen
 			if(!bIsObject3D)
 			{
@@ -75,6 +76,7 @@ public class TutorialObject : MonoBehaviour
 						o.GetComponentInChildren<GUITexture>().enabled = false;
 						o.GetComponentInChildren<TutorialObject>().enabled = false;
 					}
+					bDismissed = true;
 				}
 				
 				// Allow the Game_Script to recieve input, otherwise we won't be able to press the buttons
@@ -89,7 +91,7 @@ public class TutorialObject : MonoBehaviour
 				Ray mouseClick = Camera.main.ScreenPointToRay(Input.mousePosition);
 				RaycastHit hit;
 				// If the first collider hit is not tagged, the method returns before the
-				// SceneManager updates below. A miss still reaches them.
+				// SceneManager updates below. A miss still hands input back.
 				if(Physics.Raycast(mouseClick, out hit)) 
 				{
 					// Did we click on a tutorial object?
@@ -118,7 +120,9 @@ public class TutorialObject : MonoBehaviour
 						{
 							Colliders.enabled = false;
 						}
+						o.GetComponentInChildren<TutorialObject>().enabled = false;
 					}
+					bDismissed = true;
 				}
 				
 				// Allow the Game_Script to recieve input, otherwise we won't be able to press the buttons
@@ -129,8 +133,11 @@ public class TutorialObject : MonoBehaviour
 			}
 			
 			// Needs an object named "SceneManager" with a MainGameScript.
-			GameObject.Find("SceneManager").GetComponent<MainGameScript>().bTutorialUp = false;
-			GameObject.Find("SceneManager").GetComponent<MainGameScript>().DisableSkipButton();
+			if(bDismissed)
+			{
+				GameObject.Find("SceneManager").GetComponent<MainGameScript>().bTutorialUp = false;
+				GameObject.Find("SceneManager").GetComponent<MainGameScript>().DisableSkipButton();
+			}
 		}
 	}
 }

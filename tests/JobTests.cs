@@ -80,7 +80,8 @@ public class JobTests : Harness
 	{
 		NewGame(113);
 		LockAllAndPlay();
-		Do("tap HUD_Truck_1", "tap HUD_GAS", "tap B33", "wait 3", "tap HUD_WATER");
+		Assert.DoesNotContain("Exception", Do("tap HUD_Truck_1", "tap HUD_WATER"));
+		Do("tap HUD_GAS", "tap B33", "wait 3", "tap HUD_WATER");
 		Assert.Equal(4, (int)Block(3, 3, "nFireHP"));
 
 		Do("tap HUD_WATER", "tap HUD_WATER", "tap HUD_WATER", "tap HUD_WATER");
@@ -100,7 +101,11 @@ public class JobTests : Harness
 		Assert.Null(Seen(Show(), "Victim(Clone)"));
 		Assert.NotNull(Seen(Show(), "Newspaper(Clone)"));
 
+		SetInventory("nNumFireTruck", 6);
 		Do("wait 5");
+		Assert.NotNull(Seen(Show(), "TutorialScreen13"));
+		Assert.NotNull(Seen(Show(), "Newspaper(Clone)"));
+		Do("tap TutorialScreen13", "wait 5");
 		Assert.Null(Seen(Show(), "Newspaper(Clone)"));
 		Assert.Equal("Hero Points           1/10", Text(Show(), "HUD_BAR_TXT"));
 	}
@@ -282,8 +287,12 @@ public class JobTests : Harness
 		Launch();
 		Do("wait 2", "tap NewGame", "wait 4");
 		Assert.NotNull(Seen(Show(), "TutorialScreen1"));
+		Do("tap 780 470", "wait 0.1");
+		Assert.NotNull(Seen(Show(), "Skip"));
+		Assert.Null(Seen(Show(), "TutorialScreen18"));
 		Do("tap TutorialScreen1", "wait 0.1");
 		Assert.Null(Seen(Show(), "TutorialScreen1"));
+		Assert.False(GameObject.Find("TutorialScreen1").GetComponent<TutorialObject>().enabled);
 		Assert.NotNull(Seen(Show(), "TutorialScreen18"));
 
 		Do("tap TutorialScreen18", "wait 0.1", "tap HUD_ROLL", "wait 3");
@@ -300,21 +309,21 @@ public class JobTests : Harness
 	[Fact]
 	public void HeroPointsAndKeys_TenPointsAwardAKeyThatUnlocksADieOfAnEarlierRoll()
 	{
-		NewGame(1, "KeyProgress=9");
+		NewGame(1, "KeyProgress=9", "Keys=1");
 		TapJoy.Instance.SetTapPoints(1);
 		Do("wait 3");
-		Assert.Equal("1", Text(Show(), "HUD_KEY_COUNTER"));
+		Assert.Equal("2", Text(Show(), "HUD_KEY_COUNTER"));
 		Assert.NotNull(Seen(Show(), "KeyAwardPopUp"));
 		Do("tap KeyAwardPopUp", "wait 0.1");
 		Assert.Null(Seen(Show(), "KeyAwardPopUp"));
 
 		Do("tap pCube1 1", "tap HUD_ROLL", "wait 3", "tap HUD_KEYBTN", "tap KeyPopUp");
 		Assert.NotNull(Seen(Show(), "HUD_CANCEL"));
-		Do("tap pCube1 1", "tap HUD_CANCEL", "wait 0.1");
+		Do("tap pCube1 1", "tap pCube1 1", "tap HUD_CANCEL", "wait 0.1");
 		Assert.Null(Seen(Show(), "HUD_CANCEL"));
 		Assert.Equal(0, Die(0, "nLocked"));
 		Assert.Equal(0, Inventory("nNumMovement"));
-		Assert.Equal(0, PlayerPrefs.GetInt("Keys"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Keys"));
 	}
 
 	[Fact]

@@ -55,6 +55,8 @@ public class RuleTests : Harness
 				SetBlock(x, y, MainGameScript.eBuildingState.FIRE_S, 3);
 			}
 		}
+		Assert.True(System.Threading.Tasks.Task.Run(() => RunFirePhase(10)).Wait(5000));
+		Assert.Equal(MainGameScript.eBuildingState.FIRE_S, State(0, 0));
 		RunFirePhase(11);
 
 		int nLarge = 0;
@@ -71,7 +73,7 @@ public class RuleTests : Harness
 			}
 		}
 		Assert.Equal(1, nLarge);
-		Assert.Equal(10, Game.nPlayerScore);
+		Assert.Equal(20, Game.nPlayerScore);
 	}
 
 	[Fact]
@@ -152,6 +154,13 @@ public class RuleTests : Harness
 		Assert.Equal(2, PlayerPrefs.GetInt("Keys"));
 		Assert.Equal(5, PlayerPrefs.GetInt("KeyProgress"));
 		Assert.Equal("Hero Points           5/10", Text(Show(), "HUD_BAR_TXT"));
+
+		KeyBar cKeyBar = GameObject.Find("SceneManager").GetComponent<KeyBar>();
+		cKeyBar.AddProgress(5);
+		cKeyBar.AddProgress(3);
+		Do("wait 8");
+		Assert.Equal(3, PlayerPrefs.GetInt("Keys"));
+		Assert.Equal(3, PlayerPrefs.GetInt("KeyProgress"));
 	}
 
 	[Fact]
