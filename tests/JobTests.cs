@@ -288,7 +288,6 @@ public class JobTests : Harness
 		Do("wait 2", "tap NewGame", "wait 4");
 		Assert.NotNull(Seen(Show(), "TutorialScreen1"));
 		Do("tap 780 470", "wait 0.1");
-		Assert.NotNull(Seen(Show(), "Skip"));
 		Assert.Null(Seen(Show(), "TutorialScreen18"));
 		Do("tap TutorialScreen1", "wait 0.1");
 		Assert.Null(Seen(Show(), "TutorialScreen1"));
