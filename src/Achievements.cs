@@ -26,7 +26,7 @@ public class Achievements : MonoBehaviour {
 	{
 		Report("A_Investment", 1497512, 100.0f);
 	}
-	internal static void Halitack()
+	internal static void Helitack()
 	{
 		Report("A_Helitack", 1497502, 100.0f);
 	}

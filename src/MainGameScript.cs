@@ -224,7 +224,6 @@ public class MainGameScript : MonoBehaviour
 
 		public TScoreObject(GameObject _prefab, int _points, GameObject parent, Vector3 pos)
 		{
-			pos.y = _prefab.transform.position.y;
             // Score popups always spawn at height 5, whatever the prefab height is.
             pos.y = 5;
 
@@ -239,7 +238,6 @@ public class MainGameScript : MonoBehaviour
 		}
 		public TScoreObject(GameObject _prefab, Texture2D _image, GameObject parent, Vector3 pos)
 		{
-			pos.y = _prefab.transform.position.y;
             pos.y = 5;
 
 			goScorePlane = Instantiate(_prefab, _prefab.transform.position + pos, _prefab.transform.rotation) as GameObject;
@@ -649,9 +647,9 @@ public class MainGameScript : MonoBehaviour
 			{
 				// The building info fades over the last half second. For example, at 2.75 s, (0.5
 				// - 0.25) / 0.5 = 0.5 alpha blend, and at 3 s it is destroyed.
-				float fFadeTimer = (0.5f - (3 - fBuildingInfoFadeTimer)) / 0.5f;
-				goBuildingInfo.transform.GetChild(0).GetComponent<TextMesh>().renderer.material.color = Color.Lerp(new Color(1, 1, 1, 1), new Color(1, 1, 1, 0), fFadeTimer);
-				goBuildingInfo.renderer.material.color = Color.Lerp(new Color(1, 1, 1, 1), new Color(1, 1, 1, 0), fFadeTimer);
+				float fFadeAmount = (0.5f - (3 - fBuildingInfoFadeTimer)) / 0.5f;
+				goBuildingInfo.transform.GetChild(0).GetComponent<TextMesh>().renderer.material.color = Color.Lerp(new Color(1, 1, 1, 1), new Color(1, 1, 1, 0), fFadeAmount);
+				goBuildingInfo.renderer.material.color = Color.Lerp(new Color(1, 1, 1, 1), new Color(1, 1, 1, 0), fFadeAmount);
 			}
 			if (goBuildingInfo != null && fBuildingInfoFadeTimer > 3)
 			{
@@ -764,7 +762,7 @@ public class MainGameScript : MonoBehaviour
 	{
 		Rect pos = new Rect(Screen.width * 0.25f, Screen.height * 0.3f, Screen.width * 0.5f, Screen.width * 0.5f);
 		Rect uv = new Rect(0, 0, pos.width, pos.height);
-		if (displaytobeused == false)
+		if (bRatePopUpShowing == false)
 		{
 			GUI.skin.box.normal.background = ttRatePrompt;
 			GUI.Box(uv, "");
@@ -776,7 +774,7 @@ public class MainGameScript : MonoBehaviour
 
 			if (Button(null, null, uv, true, "", TextAnchor.MiddleCenter))
 			{
-				displaytobeused = true;
+				bRatePopUpShowing = true;
 			}
 			uv.y += uv.height;
 			if (Button(null, null, uv, true, "", TextAnchor.MiddleCenter))
@@ -790,7 +788,7 @@ public class MainGameScript : MonoBehaviour
 			if (Button(null, null, uv, true, "", TextAnchor.MiddleCenter))
 			{
 				bRateWindowShowing = false;
-				displaytobeused = false;
+				bRatePopUpShowing = false;
 			}
 		}
 		else
@@ -806,7 +804,7 @@ public class MainGameScript : MonoBehaviour
 			if (Button(null, null, uv, true, "", TextAnchor.MiddleCenter))
 			{
 				bRateWindowShowing = false;
-				displaytobeused = false;
+				bRatePopUpShowing = false;
 			}
 			uv.x += uv.width;
 			if (Button(null, null, uv, true, "", TextAnchor.MiddleCenter))
@@ -961,10 +959,10 @@ public class MainGameScript : MonoBehaviour
 						}
 						else
 						{
-							string st = tClosest.gameObject.name[tClosest.gameObject.name.Length - 3].ToString();
-							X = int.Parse(st);
-							st = tClosest.gameObject.name[tClosest.gameObject.name.Length - 1].ToString();
-							Y = int.Parse(st);
+							string szDigit = tClosest.gameObject.name[tClosest.gameObject.name.Length - 3].ToString();
+							X = int.Parse(szDigit);
+							szDigit = tClosest.gameObject.name[tClosest.gameObject.name.Length - 1].ToString();
+							Y = int.Parse(szDigit);
 						}
 
 						for (int i = 0; i < lFiretrucks.Count; ++i)
@@ -1438,23 +1436,23 @@ public class MainGameScript : MonoBehaviour
 				// A large-fire cell matches no case above, so the loop rolls again. This check is
 				// the only exit when no cell can take a new fire: every cell is large, or through
 				// round 10 every cell burns. Without it the loop would never end.
-				bool bLargeFiresEverywhere = true;
+				bool bNoBlockCanCatchFire = true;
 				for (int y = 0; y < 4; ++y)
 				{
-					if (!bLargeFiresEverywhere)
+					if (!bNoBlockCanCatchFire)
 						break;
 
 					for (int x = 0; x < 4; ++x)
 					{
 						if (arrGameMap[x,y].eState != eBuildingState.FIRE_L && (nTurnCount > 10 || arrGameMap[x,y].eState == eBuildingState.NONE))
 						{
-							bLargeFiresEverywhere = false;
+							bNoBlockCanCatchFire = false;
 							break;
 						}
 					}
 				}
 
-				if (bLargeFiresEverywhere)
+				if (bNoBlockCanCatchFire)
 				{
 					bDoLoop = false;
 					bStop = true;
@@ -1528,8 +1526,8 @@ public class MainGameScript : MonoBehaviour
 			if (nTurnCount > 0)
 			{
 				// From round 1 on, surviving the fire phase scores 10 per fire spawned.
-				AddScore(GameObject.Find("Waypoint Bldg Firestation").transform.position, (int)(nFires * 10));
-				nPlayerScore += (int)(nFires * 10);
+				AddScore(GameObject.Find("Waypoint Bldg Firestation").transform.position, nFires * 10);
+				nPlayerScore += nFires * 10;
 			}
 		}
 
@@ -1565,11 +1563,11 @@ public class MainGameScript : MonoBehaviour
 	// Rolling Dice
 	//================================================================
 
-	IEnumerator DelayTutorial(float _Time, int _Tutorial)
+	IEnumerator DelayTutorial(float _fDelay, int _nScreen)
 	{
-		yield return new WaitForSeconds(_Time);
+		yield return new WaitForSeconds(_fDelay);
 
-		TutorialInterface.Instance.EnableTutorial(_Tutorial, false);
+		TutorialInterface.Instance.EnableTutorial(_nScreen, false);
 	}
 
 	void GetDiceInput()
@@ -1830,7 +1828,7 @@ public class MainGameScript : MonoBehaviour
 		
 		bAllDieLocked = true;
 
-		bool bLockedOnce = false;
+		bool bDieLockedByLockAllDice = false;
 
 		if (IsTutorialEnabled())
 		{
@@ -1877,7 +1875,7 @@ public class MainGameScript : MonoBehaviour
 			if (tDieSet[i].nRoundLocked < -1)
 			{
 				bAllDieLocked = false;
-				bLockedOnce = true;
+				bDieLockedByLockAllDice = true;
 			}
 		}
 
@@ -1894,10 +1892,10 @@ public class MainGameScript : MonoBehaviour
 			EnableRollButton();
 			EnableClickableRollButton();
 
-			if (bDieLockedThisRound || bLockedOnce)
+			if (bDieLockedThisRound || bDieLockedByLockAllDice)
 			{
 				EnableClickableRollButton();
-				bLockedOnce = false;
+				bDieLockedByLockAllDice = false;
 			}
 			else
 			{
@@ -1946,10 +1944,10 @@ public class MainGameScript : MonoBehaviour
 							}
 							else
 							{
-								string st = tClosest.gameObject.name[tClosest.gameObject.name.Length - 3].ToString();
-								X = int.Parse(st);
-								st = tClosest.gameObject.name[tClosest.gameObject.name.Length - 1].ToString();
-								Y = int.Parse(st);
+								string szDigit = tClosest.gameObject.name[tClosest.gameObject.name.Length - 3].ToString();
+								X = int.Parse(szDigit);
+								szDigit = tClosest.gameObject.name[tClosest.gameObject.name.Length - 1].ToString();
+								Y = int.Parse(szDigit);
 							}
 
 							if (bAcceptInputForMovement && tSelectedFiretruck != null)
@@ -1963,14 +1961,14 @@ public class MainGameScript : MonoBehaviour
 									if(tSelectedFiretruck.nX == X && tSelectedFiretruck.nY == Y)
 										return;
 
-									if (X < 4 && Y < 4 && Y >= 0 && Y >= 0)
+									if (X < 4 && Y < 4 && X >= 0 && Y >= 0)
 									{
 										tPlayerInventory.nNumMovement -= distance;
 										// The route goes from the truck's current waypoint to the
 										// building waypoint. Fuel is spent before the path is
 										// found.
-										string st = "Waypoint Bldg " + X.ToString() + " " + Y.ToString();
-										tGoalWaypoint = GameObject.Find(st).GetComponent<AutoWayPoint>();
+										string szWaypointName = "Waypoint Bldg " + X.ToString() + " " + Y.ToString();
+										tGoalWaypoint = GameObject.Find(szWaypointName).GetComponent<AutoWayPoint>();
 										FindPath();
 
 										GameObject.Find("SoundManager").GetComponent<AudioManager>().PlaySound(AudioManager.eSounds.SOUNDS_TRUCKMOVE, 1f, 0, false);
@@ -2336,7 +2334,7 @@ public class MainGameScript : MonoBehaviour
 				}
 				AddScore(GameObject.Find("Waypoint Bldg Firestation").GetComponent<AutoWayPoint>().Position, 100);
 				nPlayerScore += 100;
-				tPlayerInventory.nNumFireTruck -= 1 * nFiretruckCost;
+				tPlayerInventory.nNumFireTruck -= nFiretruckCost;
 			}
 			else if (tPlayerInventory.nNumFireTruck >= 5)
 			{
@@ -2410,7 +2408,7 @@ public class MainGameScript : MonoBehaviour
 		if (x < 0 || x >= 4 || y < 0 || y >= 4)
 			return;
 
-		Vector3 fireArea = arrGameMap[x, y].v3CenterPosition + new Vector3(UnityEngine.Random.value * v2AllowableFireSpawnArea.x - v2AllowableFireSpawnArea.x * 0.5f, 0,
+		Vector3 v3FirePos = arrGameMap[x, y].v3CenterPosition + new Vector3(UnityEngine.Random.value * v2AllowableFireSpawnArea.x - v2AllowableFireSpawnArea.x * 0.5f, 0,
 											 UnityEngine.Random.value * v2AllowableFireSpawnArea.y - v2AllowableFireSpawnArea.y * 0.5f);
 		switch (arrGameMap[x,y].eState)
 		{
@@ -2429,7 +2427,7 @@ public class MainGameScript : MonoBehaviour
 					Destroy(arrGameMap[x, y].goParticleEffect);
 				}
 
-				arrGameMap[x, y].goParticleEffect = Instantiate(prefabSmallFire, fireArea + v3prefabSmallFire, Quaternion.identity) as GameObject;
+				arrGameMap[x, y].goParticleEffect = Instantiate(prefabSmallFire, v3FirePos + v3prefabSmallFire, Quaternion.identity) as GameObject;
 
 				arrGameMap[x, y].eState = eBuildingState.FIRE_S;
 				GameObject.Find("SoundManager").GetComponent<AudioManager>().PlaySound(AudioManager.eSounds.SOUND_EXPLOSION, 1f, 0, false);
@@ -2463,7 +2461,7 @@ public class MainGameScript : MonoBehaviour
 					Destroy(arrGameMap[x, y].goParticleEffect);
 				}
 
-				arrGameMap[x, y].goParticleEffect = Instantiate(prefabLargeFire, fireArea + v3prefabLargeFire, Quaternion.identity) as GameObject;
+				arrGameMap[x, y].goParticleEffect = Instantiate(prefabLargeFire, v3FirePos + v3prefabLargeFire, Quaternion.identity) as GameObject;
 
 				DoTutorial(Constants.Tutorial14);
 
@@ -2588,7 +2586,7 @@ public class MainGameScript : MonoBehaviour
 
 	void HelicopterExtinguishFire(int X, int Y)
 	{
-		Achievements.Halitack();
+		Achievements.Helitack();
 
 		if (arrGameMap[X, Y].nFireHP <= 0)
 		{
@@ -2934,16 +2932,16 @@ public class MainGameScript : MonoBehaviour
 			}
 			lFiretrucks[i].bIdentifierUsingOffset = false;
 
-			float fAllowableDistanceFromWaypoint = this.fAllowableDistanceFromWaypoint;
+			float fArrivalTolerance = fAllowableDistanceFromWaypoint;
 			// Below 30 FPS the arrival tolerance is raised toward 1 as FPS goes down. For example,
 			// at 15 FPS it is 0.15 + 0.85 * 0.5 = 0.575, and at 3 FPS 0.15 + 0.85 * 0.9 = 0.915.
 			if (FPSSingleton.Instance.FPS < 30)
 			{
-				fAllowableDistanceFromWaypoint = this.fAllowableDistanceFromWaypoint + (1.0f - this.fAllowableDistanceFromWaypoint) * (1.0f - FPSSingleton.Instance.FPS / 30.0f);
+				fArrivalTolerance = fAllowableDistanceFromWaypoint + (1.0f - fAllowableDistanceFromWaypoint) * (1.0f - FPSSingleton.Instance.FPS / 30.0f);
 			}
 
 			// Trucks move along x first, then along z, so every step is axis-aligned.
-			if (Mathf.Abs(fXDiff) > fAllowableDistanceFromWaypoint)
+			if (Mathf.Abs(fXDiff) > fArrivalTolerance)
 			{
 				int iDirection = 0;
 				if (fXDiff < 0)
@@ -2959,7 +2957,7 @@ public class MainGameScript : MonoBehaviour
 				lFiretrucks[i].v3position += movementThisFrame;
 				lFiretrucks[i].v3IDposition += movementThisFrame;
 			}
-			else if (Mathf.Abs(fZDiff) > fAllowableDistanceFromWaypoint)
+			else if (Mathf.Abs(fZDiff) > fArrivalTolerance)
 			{
 				int iDirection = 0;
 				if (fZDiff < 0)
@@ -2991,10 +2989,10 @@ public class MainGameScript : MonoBehaviour
 					}
 					else
 					{
-						string st = lFiretrucks[i].wptDestination.gameObject.name[lFiretrucks[i].wptDestination.gameObject.name.Length - 3].ToString();
-						xCoord = int.Parse(st);
-						st = lFiretrucks[i].wptDestination.gameObject.name[lFiretrucks[i].wptDestination.gameObject.name.Length - 1].ToString();
-						yCoord = int.Parse(st);
+						string szDigit = lFiretrucks[i].wptDestination.gameObject.name[lFiretrucks[i].wptDestination.gameObject.name.Length - 3].ToString();
+						xCoord = int.Parse(szDigit);
+						szDigit = lFiretrucks[i].wptDestination.gameObject.name[lFiretrucks[i].wptDestination.gameObject.name.Length - 1].ToString();
+						yCoord = int.Parse(szDigit);
 					}
 
 					if (IsTutorialEnabled() && xCoord == 3 && yCoord == 3)
@@ -3038,18 +3036,18 @@ public class MainGameScript : MonoBehaviour
 					{
 						case 2:
 						{
-							int j = 0;
+							int nTrucksFound = 0;
 							for (int k = 0; k < lFiretrucks.Count; ++k)
 							{
 								if (lFiretrucks[k].nX == lFiretrucks[i].nX && lFiretrucks[k].nY == lFiretrucks[i].nY)
 								{
-									j++;
+									nTrucksFound++;
 									if (!lFiretrucks[k].bIdentifierUsingOffset)
 									{
 										lFiretrucks[k].bIdentifierUsingOffset = true;
 										// With two trucks on a block, their identifiers are placed
 										// 1.1 units to the right and left.
-										lFiretrucks[k].v3IDposition = lFiretrucks[k].v3position + prefabTruckIdentifier.transform.position + new Vector3(j == 1 ? 1.1f : -1.1f, 0, 0);
+										lFiretrucks[k].v3IDposition = lFiretrucks[k].v3position + prefabTruckIdentifier.transform.position + new Vector3(nTrucksFound == 1 ? 1.1f : -1.1f, 0, 0);
 									}
 								}
 							}
@@ -3096,14 +3094,14 @@ public class MainGameScript : MonoBehaviour
 					{
                         GameObject.Find("SoundManager").GetComponent<AudioManager>().FadeOutSound(1, AudioManager.eSounds.SOUNDS_TRUCKMOVE);
 						// Find the AutoWayPoint class that is closest to 'wptDestination'
-						float fMinSize = float.PositiveInfinity;
+						float fMinSqrDistance = float.PositiveInfinity;
 						AutoWayPoint tBuildingPoint = new AutoWayPoint();
 						foreach (AutoWayPoint building in listBuildingPoints)
 						{
-							float sqrMag = Mathf.Abs((building.Position - lFiretrucks[i].wptDestination.Position).sqrMagnitude);
-							if (sqrMag < fMinSize)
+							float fSqrDistance = Mathf.Abs((building.Position - lFiretrucks[i].wptDestination.Position).sqrMagnitude);
+							if (fSqrDistance < fMinSqrDistance)
 							{
-								fMinSize = sqrMag;
+								fMinSqrDistance = fSqrDistance;
 								tBuildingPoint = building;
 							}
 						}
@@ -3118,10 +3116,10 @@ public class MainGameScript : MonoBehaviour
 						}
 						else
 						{
-							string st = tBuildingPoint.gameObject.name[tBuildingPoint.gameObject.name.Length - 3].ToString();
-							x = int.Parse(st);
-							st = tBuildingPoint.gameObject.name[tBuildingPoint.gameObject.name.Length - 1].ToString();
-							y = int.Parse(st);
+							string szDigit = tBuildingPoint.gameObject.name[tBuildingPoint.gameObject.name.Length - 3].ToString();
+							x = int.Parse(szDigit);
+							szDigit = tBuildingPoint.gameObject.name[tBuildingPoint.gameObject.name.Length - 1].ToString();
+							y = int.Parse(szDigit);
 						}
 
 						lFiretrucks[i].nX = x;
@@ -3277,7 +3275,6 @@ public class MainGameScript : MonoBehaviour
 		v2VictimCoordinate.y = -1;
 		Destroy(goVictim);
 		Instantiate(prefabNewspaper, tSelectedFiretruck.v3position + prefabNewspaper.transform.position, Quaternion.identity);
-		Vector3 pos = GameObject.Find("Waypoint Bldg Firestation").GetComponent<AutoWayPoint>().Position;
 		GameObject.Find("SoundManager").GetComponent<AudioManager>().PlaySound(AudioManager.eSounds.SOUND_VICTIMDIE, 1f, 255, false);
 		bVictimPlaced = false;
 	}
@@ -3344,37 +3341,37 @@ public class MainGameScript : MonoBehaviour
 			return;
 
 		// Aggregate rest of trucks' positions
-		List<TFiretruck> tBuildingWaypointTrucks = new List<TFiretruck>();
+		List<TFiretruck> lOtherTrucks = new List<TFiretruck>();
 		for (int i = 0; i < lFiretrucks.Count; ++i)
 		{
 			if (tSelectedFiretruck != lFiretrucks[i])
 			{
-				tBuildingWaypointTrucks.Add(lFiretrucks[i]);
+				lOtherTrucks.Add(lFiretrucks[i]);
 			}
 		}
 
-		if (tBuildingWaypointTrucks.Count > 1)
+		if (lOtherTrucks.Count > 1)
 		{
-			if (tBuildingWaypointTrucks[0].nX == tBuildingWaypointTrucks[1].nX && tBuildingWaypointTrucks[0].nY == tBuildingWaypointTrucks[1].nY)
+			if (lOtherTrucks[0].nX == lOtherTrucks[1].nX && lOtherTrucks[0].nY == lOtherTrucks[1].nY)
 			{
-				tBuildingWaypointTrucks[0].bIdentifierUsingOffset = true;
-				tBuildingWaypointTrucks[0].v3IDposition = tBuildingWaypointTrucks[0].v3position + prefabTruckIdentifier.transform.position + new Vector3(1.1f, 0, 0);
-				tBuildingWaypointTrucks[1].bIdentifierUsingOffset = true;
-				tBuildingWaypointTrucks[1].v3IDposition = tBuildingWaypointTrucks[1].v3position + prefabTruckIdentifier.transform.position + new Vector3(-1.1f, 0, 0);
+				lOtherTrucks[0].bIdentifierUsingOffset = true;
+				lOtherTrucks[0].v3IDposition = lOtherTrucks[0].v3position + prefabTruckIdentifier.transform.position + new Vector3(1.1f, 0, 0);
+				lOtherTrucks[1].bIdentifierUsingOffset = true;
+				lOtherTrucks[1].v3IDposition = lOtherTrucks[1].v3position + prefabTruckIdentifier.transform.position + new Vector3(-1.1f, 0, 0);
 			}
 			else
 			{
-				tBuildingWaypointTrucks[0].bIdentifierUsingOffset = false;
-				tBuildingWaypointTrucks[0].v3IDposition = tBuildingWaypointTrucks[0].v3position + prefabTruckIdentifier.transform.position;
-				tBuildingWaypointTrucks[1].bIdentifierUsingOffset = false;
-				tBuildingWaypointTrucks[1].v3IDposition = tBuildingWaypointTrucks[1].v3position + prefabTruckIdentifier.transform.position;
+				lOtherTrucks[0].bIdentifierUsingOffset = false;
+				lOtherTrucks[0].v3IDposition = lOtherTrucks[0].v3position + prefabTruckIdentifier.transform.position;
+				lOtherTrucks[1].bIdentifierUsingOffset = false;
+				lOtherTrucks[1].v3IDposition = lOtherTrucks[1].v3position + prefabTruckIdentifier.transform.position;
 			}
 		}
 
-		else if (tBuildingWaypointTrucks.Count == 1)
+		else if (lOtherTrucks.Count == 1)
 		{
-			tBuildingWaypointTrucks[0].bIdentifierUsingOffset = false;
-			tBuildingWaypointTrucks[0].v3IDposition = tBuildingWaypointTrucks[0].v3position + prefabTruckIdentifier.transform.position;
+			lOtherTrucks[0].bIdentifierUsingOffset = false;
+			lOtherTrucks[0].v3IDposition = lOtherTrucks[0].v3position + prefabTruckIdentifier.transform.position;
 		}
 	}
 
@@ -3483,18 +3480,18 @@ public class MainGameScript : MonoBehaviour
 				arrGameMap[x, y].v3CenterPosition = GameObject.Find("Waypoint Bldg " + x.ToString() + " " + y.ToString()).GetComponent<AutoWayPoint>().Position;
 				arrGameMap[x, y].v3CenterPosition.y = 0;
 
-				Vector3 fireArea = arrGameMap[x, y].v3CenterPosition + new Vector3(UnityEngine.Random.value * v2AllowableFireSpawnArea.x - v2AllowableFireSpawnArea.x * 0.5f, 0,
+				Vector3 v3FirePos = arrGameMap[x, y].v3CenterPosition + new Vector3(UnityEngine.Random.value * v2AllowableFireSpawnArea.x - v2AllowableFireSpawnArea.x * 0.5f, 0,
 											 UnityEngine.Random.value * v2AllowableFireSpawnArea.y - v2AllowableFireSpawnArea.y * 0.5f);
 				switch (arrGameMap[x ,y ].eState)
 				{
 					case eBuildingState.FIRE_S:
 					{
-						arrGameMap[x, y].goParticleEffect = Instantiate(prefabSmallFire, fireArea + v3prefabSmallFire, Quaternion.identity) as GameObject;
+						arrGameMap[x, y].goParticleEffect = Instantiate(prefabSmallFire, v3FirePos + v3prefabSmallFire, Quaternion.identity) as GameObject;
 					} break;
 
 					case eBuildingState.FIRE_L:
 					{
-						arrGameMap[x, y].goParticleEffect = Instantiate(prefabLargeFire, fireArea + v3prefabLargeFire, Quaternion.identity) as GameObject;
+						arrGameMap[x, y].goParticleEffect = Instantiate(prefabLargeFire, v3FirePos + v3prefabLargeFire, Quaternion.identity) as GameObject;
 					} break;
 				}
 			}
@@ -3545,10 +3542,6 @@ public class MainGameScript : MonoBehaviour
 			tTruck.Init(prefabFiretruck, prefabTruckIdentifier, 1.0f, null, ttInactiveTruckBtns[i]);
 			tTruck.lPath.Clear();
 
-			Vector3 tempPos = Vector3.zero;
-			tempPos.x = PlayerPrefs.GetFloat("Truck" + i.ToString() + "positionx");
-			tempPos.y = PlayerPrefs.GetFloat("Truck" + i.ToString() + "positiony");
-			tempPos.z = PlayerPrefs.GetFloat("Truck" + i.ToString() + "positionz");
 			tTruck.nX = PlayerPrefs.GetInt("Truck" + i.ToString() + "nX");
 			tTruck.nY = PlayerPrefs.GetInt("Truck" + i.ToString() + "nY");
 
@@ -3607,8 +3600,8 @@ public class MainGameScript : MonoBehaviour
 		BitFieldTutorial = PlayerPrefs.GetInt("BitFieldTutorial");
 
 		nDieRollCount = PlayerPrefs.GetInt("DieRollCount");
-		bDieLockedThisRound = (("true" == PlayerPrefs.GetString("bDieLockedThisRound")) ? true : false);
-		bAllDieLocked = (("true" == PlayerPrefs.GetString("bAllDieLocked")) ? true : false);
+		bDieLockedThisRound = ("true" == PlayerPrefs.GetString("bDieLockedThisRound"));
+		bAllDieLocked = ("true" == PlayerPrefs.GetString("bAllDieLocked"));
 		fTimeSpentInTutorial = PlayerPrefs.GetFloat("TimeSpentInTutorial");
 
 		// The save flag is cleared after loading, so the saved game is only restored once unless
@@ -3628,13 +3621,12 @@ public class MainGameScript : MonoBehaviour
 
 	bool CheckIfPlayerPrefs()
 	{
-		return PlayerPrefs.GetString("prefsWritten") == "true" ? true : false;
+		return PlayerPrefs.GetString("prefsWritten") == "true";
 	}
 
 	void ShowFireman()
 	{
-		GameObject goFireman = GameObject.Find("Fireman");
-		Renderer[] rendchildren = goFireman.GetComponentsInChildren<Renderer>();
+		Renderer[] rendchildren = GameObject.Find("Fireman").GetComponentsInChildren<Renderer>();
 		foreach (Renderer r in rendchildren)
 		{
 			r.enabled = true;
@@ -4031,14 +4023,14 @@ public class MainGameScript : MonoBehaviour
 
 	public bool HasTutorialBeenUsed(int tutorial)
 	{
-		return (BitFieldTutorial & tutorial) != 0 ? true : false;
+		return (BitFieldTutorial & tutorial) != 0;
 	}
 
 	public bool IsTutorialEnabled()
 	{
 		// Bit 1 is the "tutorials enabled" flag. Tutorial constants start at 4, so they never
 		// overlap bits 0 and 1.
-		return (BitFieldTutorial & 2) != 0 ? true : false;
+		return (BitFieldTutorial & 2) != 0;
 	}
 
 	public void DisableSkipButton()
@@ -4130,7 +4122,7 @@ public class MainGameScript : MonoBehaviour
 
 		bool bHitCancel = false;
 
-		List<int> listOfUnlocked = new List<int>();
+		List<int> lUnlockableDice = new List<int>();
 		int nTotalLocked = 0;
         bUnlocked = false;
 		for(int i = 0; i < nNumDie; ++i)
@@ -4155,20 +4147,20 @@ public class MainGameScript : MonoBehaviour
 				{
 					tDieSet[i].goDie.GetComponentInChildren<LockAnim>().enabled = true;
 					tDieSet[i].goDie.transform.GetChild(1).transform.renderer.material.color = new Color(1, 1, 0, 1);
-					listOfUnlocked.Add(i);
+					lUnlockableDice.Add(i);
 				}
 			}
 		}
 
 		// A single eligible die stays highlighted. With several, the list is cleared so that only
 		// the per-die check applies.
-		if(listOfUnlocked.Count == 1)
+		if(lUnlockableDice.Count == 1)
 		{
-			tDieSet[listOfUnlocked[0]].goDie.GetComponentInChildren<LockAnim>().enabled = true;
-			tDieSet[listOfUnlocked[0]].goDie.transform.GetChild(1).transform.renderer.material.color = new Color(1, 1, 0, 1);
+			tDieSet[lUnlockableDice[0]].goDie.GetComponentInChildren<LockAnim>().enabled = true;
+			tDieSet[lUnlockableDice[0]].goDie.transform.GetChild(1).transform.renderer.material.color = new Color(1, 1, 0, 1);
 		}
 		else
-			listOfUnlocked.Clear();
+			lUnlockableDice.Clear();
 
 		while (!bHitCancel)
 		{
@@ -4179,8 +4171,7 @@ public class MainGameScript : MonoBehaviour
 				
 				if (Physics.Raycast(screenRay, out hitInfo))
 				{
-					string sName = new string(hitInfo.collider.gameObject.name.ToCharArray());
-					switch (sName)
+					switch (hitInfo.collider.gameObject.name)
 					{
                         case "HUD_CANCEL": bHitCancel = true; break;
 						case "pCube1":
@@ -4191,7 +4182,7 @@ public class MainGameScript : MonoBehaviour
 								{ 
                                     if (hitInfo.collider == tDieSet[i].goDie.transform.GetChild(2).transform.GetComponent<BoxCollider>() )
 									{
-										if (tDieSet[i].nLocked == 1 && (tDieSet[i].nRoundLocked != nDieRollCount || nTotalLocked == nNumDie || (listOfUnlocked.Count == 1 && i == listOfUnlocked[0])))
+										if (tDieSet[i].nLocked == 1 && (tDieSet[i].nRoundLocked != nDieRollCount || nTotalLocked == nNumDie || (lUnlockableDice.Count == 1 && i == lUnlockableDice[0])))
 										{
 											GameObject.Find("SoundManager").GetComponent<AudioManager>().PlaySound(AudioManager.eSounds.SOUND_LOCK, 1f, 0, false);
 											tDieSet[i].goDie.GetComponentInChildren<LockAnim>().ResetRotation();
@@ -4239,11 +4230,11 @@ public class MainGameScript : MonoBehaviour
 			}
 		}
 
-		if(listOfUnlocked.Count == 1)
+		if(lUnlockableDice.Count == 1)
 		{
-			tDieSet[listOfUnlocked[0]].goDie.GetComponentInChildren<LockAnim>().ResetLock();
-			tDieSet[listOfUnlocked[0]].goDie.GetComponentInChildren<LockAnim>().enabled = false;
-			tDieSet[listOfUnlocked[0]].goDie.transform.GetChild(1).transform.renderer.material.color = new Color(0.5f, 0.5f, 0.5f, 0);
+			tDieSet[lUnlockableDice[0]].goDie.GetComponentInChildren<LockAnim>().ResetLock();
+			tDieSet[lUnlockableDice[0]].goDie.GetComponentInChildren<LockAnim>().enabled = false;
+			tDieSet[lUnlockableDice[0]].goDie.transform.GetChild(1).transform.renderer.material.color = new Color(0.5f, 0.5f, 0.5f, 0);
 		}
 
 		PlayerPrefs.Save();
@@ -4263,8 +4254,8 @@ public class MainGameScript : MonoBehaviour
 		GameObject goMoveEndPoint = GameObject.Find("City");
 		goChoicePlane.renderer.enabled = true;
 		GameObject goChoicePlaneBG = GameObject.Find("ChoicePlaneBackground");
-		bool bBoolOne = false;
-		bool bBoolTwo = false;
+		bool bChoicePlaneInPlace = false;
+		bool bChoicePlaneBGInPlace = false;
 
 		// Both results planes slide at 135 units/s toward the City's x position, then snap to 0.
 		while (!bResultsMovedIn)
@@ -4276,7 +4267,7 @@ public class MainGameScript : MonoBehaviour
 			else
 			{
                 goChoicePlane.transform.localPosition = new Vector3(0, goChoicePlane.transform.localPosition.y, goChoicePlane.transform.localPosition.z);
-				bBoolOne = true;
+				bChoicePlaneInPlace = true;
 			}
 			
 			if (goChoicePlaneBG.transform.localPosition.x > goMoveEndPoint.transform.localPosition.x)
@@ -4286,10 +4277,10 @@ public class MainGameScript : MonoBehaviour
 			else
 			{
                 goChoicePlaneBG.transform.localPosition = new Vector3(0, goChoicePlaneBG.transform.localPosition.y, goChoicePlaneBG.transform.localPosition.z);				
-				bBoolTwo = true;
+				bChoicePlaneBGInPlace = true;
 			}
 			
-			if (bBoolOne && bBoolTwo)
+			if (bChoicePlaneInPlace && bChoicePlaneBGInPlace)
 			{
 				bResultsMovedIn = true;
 			}
@@ -4321,44 +4312,44 @@ public class MainGameScript : MonoBehaviour
 		GameObject go09s = GameObject.Find("09s");
 		GameObject go10s = GameObject.Find("10s");
 
-		int id = -1;
+		int nScoreRank = -1;
 		for (int i = 0; i < lLocalHighScores.Count; ++i)
 		{
 			if (nPlayerScore == lLocalHighScores[i])
 			{
-				id = i;
+				nScoreRank = i;
 				break;
 			}
 		}
 
-		if (id == 0)
+		if (nScoreRank == 0)
 			go01s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go01s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s01", 0).ToString();
-		if (id == 1)
+		if (nScoreRank == 1)
 			go02s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go02s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s02", 0).ToString();
-		if (id == 2)
+		if (nScoreRank == 2)
 			go03s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go03s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s03", 0).ToString();
-		if (id == 3)
+		if (nScoreRank == 3)
 			go04s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go04s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s04", 0).ToString();
-		if (id == 4)
+		if (nScoreRank == 4)
 			go05s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go05s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s05", 0).ToString();
-		if (id == 5)
+		if (nScoreRank == 5)
 			go06s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go06s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s06", 0).ToString();
-		if (id == 6)
+		if (nScoreRank == 6)
 			go07s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go07s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s07", 0).ToString();
-		if (id == 7)
+		if (nScoreRank == 7)
 			go08s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go08s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s08", 0).ToString();
-		if (id == 8)
+		if (nScoreRank == 8)
 			go09s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go09s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s09", 0).ToString();
-		if (id == 9)
+		if (nScoreRank == 9)
 			go10s.GetComponent<TextMesh>().renderer.material.color = Color.red;
 		go10s.GetComponent<TextMesh>().text = PlayerPrefs.GetInt("s10", 0).ToString();
 
@@ -4608,7 +4599,7 @@ public class MainGameScript : MonoBehaviour
 	private StoreMenu cStoreMenu = null;
 
     private bool bUnlocked = false;
-	private bool displaytobeused = false;
+	private bool bRatePopUpShowing = false;
 	
 	// Update popup
 	private bool bQueryingFeaturedApp;
