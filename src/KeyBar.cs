@@ -43,9 +43,9 @@ public class KeyBar : MonoBehaviour
 	private int nPointsQueued;
 
 
-	private float BARMINX;
-	private float BARMAXX;
-	private float UNIT_LENGTH;
+	private float fBarMinX;
+	private float fBarMaxX;
+	private float fUnitLength;
 
 	private void Awake ()
 	{
@@ -59,8 +59,6 @@ public class KeyBar : MonoBehaviour
 		nKeys              = PlayerPrefs.GetInt("Keys",0);
 		nProgress          = PlayerPrefs.GetInt("KeyProgress",0);
 
-		float fTheta = (float)nProgress / BAR_MAX;
-
 		Debug.Log ("Total Keys: " + nKeys);
 		Debug.Log ("Progress " + nProgress);
 		// The bar x for p points is fMIN - p/10 * fDIST. For 4 points: 29.7 - 0.4 * 15.6 = 23.46.
@@ -68,14 +66,14 @@ public class KeyBar : MonoBehaviour
 		fMAX               = 9.1f;
 		fMIN               = 29.7f;
 		fDIST              = 15.6f;
-		BARMINX            = GameObject.Find ("HUD_KEY_BAR_MIN").transform.position.x;
-		BARMAXX            = GameObject.Find ("HUD_KEY_BAR_MAX").transform.position.x;
+		fBarMinX           = GameObject.Find ("HUD_KEY_BAR_MIN").transform.position.x;
+		fBarMaxX           = GameObject.Find ("HUD_KEY_BAR_MAX").transform.position.x;
 		// Width of one point. For example, markers 10 units apart give 1 unit per point.
-		UNIT_LENGTH        = Mathf.Abs (BARMAXX - BARMINX) / BAR_MAX;
+		fUnitLength        = Mathf.Abs (fBarMaxX - fBarMinX) / BAR_MAX;
 
 		// The start position comes from the marker objects, while later positions use fMIN and
 		// fDIST. The markers must line up with those numbers.
-		goKeyBar.transform.position = new Vector3(BARMINX - nProgress * UNIT_LENGTH,goKeyBar.transform.position.y,goKeyBar.transform.position.z);
+		goKeyBar.transform.position = new Vector3(fBarMinX - nProgress * fUnitLength,goKeyBar.transform.position.y,goKeyBar.transform.position.z);
 
 		goKeyText.GetComponent<TextMesh>().text    = nKeys.ToString();
 		goKeyCounter.GetComponent<TextMesh>().text = nKeys.ToString();
@@ -143,9 +141,9 @@ public class KeyBar : MonoBehaviour
 
 		if (nProgress + _Amount > INT_BAR_MAX)
 		{
-			int _Temp = (INT_BAR_MAX - nProgress);
-			nPointsQueued = _Amount - _Temp;
-			_Amount = _Temp;
+			int nRoomLeft = (INT_BAR_MAX - nProgress);
+			nPointsQueued = _Amount - nRoomLeft;
+			_Amount = nRoomLeft;
 
 		}
 
@@ -158,7 +156,7 @@ public class KeyBar : MonoBehaviour
 
 		Debug.Log ("Added " + _Amount + " |Total Progress: " + nProgress);
 
-		float theta = 0f;
+		float fTheta = 0f;
 
 
 		if (nProgress >= INT_BAR_MAX)
@@ -169,8 +167,8 @@ public class KeyBar : MonoBehaviour
 
 		else
 		{
-			theta = (float)nProgress / BAR_MAX;
-			StartCoroutine (AnimateProgressBar (fMIN - theta * fDIST,false));
+			fTheta = nProgress / BAR_MAX;
+			StartCoroutine (AnimateProgressBar (fMIN - fTheta * fDIST,false));
 		}
 
 
@@ -184,13 +182,11 @@ public class KeyBar : MonoBehaviour
 	private IEnumerator AnimateProgressBar (float _EndX,bool _ResetBar)
 	{
 
-		float fLength = goKeyBar.transform.position.x - _EndX;
-
 		while (goKeyBar.transform.position.x > _EndX)
 		{
 			goKeyBar.transform.position = new Vector3 (goKeyBar.transform.position.x - Time.deltaTime * 10f,goKeyBar.transform.position.y,goKeyBar.transform.position.z);
-			int numerator = Mathf.RoundToInt (Mathf.Abs ( goKeyBar.transform.position.x - BARMINX) / UNIT_LENGTH);
-			goProgressBarTxt.GetComponent <TextMesh>().text = "Hero Points           " + numerator.ToString() + "/10";
+			int nShownPoints = Mathf.RoundToInt (Mathf.Abs ( goKeyBar.transform.position.x - fBarMinX) / fUnitLength);
+			goProgressBarTxt.GetComponent <TextMesh>().text = "Hero Points           " + nShownPoints.ToString() + "/10";
 			yield return 0;
 		}
 		
@@ -202,7 +198,7 @@ public class KeyBar : MonoBehaviour
 			goProgressBarTxt.GetComponent<TextMesh>().text = "Hero Points           " + 0.ToString() + "/10";
 		}
 
-		float fTheta = (float)nProgress / BAR_MAX;
+		float fTheta = nProgress / BAR_MAX;
 		// Snaps to the exact position after the per-frame overshoot. After a reset this is fMIN.
 		goKeyBar.transform.position = new Vector3 (fMIN - fTheta * fDIST,goKeyBar.transform.position.y,goKeyBar.transform.position.z);
 
