@@ -38,7 +38,7 @@ public class Newspaper : MonoBehaviour {
     {
         bMoved = false;
 
-        while (((main.BitFieldTutorial & 0x800) == 0) && main.bTutorialUp)
+        while (((main.BitFieldTutorial & MainGameScript.Constants.Tutorial10) == 0) && main.bTutorialUp)
         {
             yield return null;
         }
