@@ -60,7 +60,6 @@ public class Analytics : MonoBehaviour
 		// Later reports use the non-new-player event names.
 		bNewPlayer = false;
 
-		bNewPlayer = false;
 		bSessionEnded = true;
 	}
 
@@ -97,9 +96,9 @@ public class Analytics : MonoBehaviour
 		DontDestroyOnLoad(this);
 
 		// Check the PlayerPrefs data to see if the player has played before
-		int bFirstTime = PlayerPrefs.GetInt("IsThisTheFirstTimeTheGameHasBeenRan",-1);
+		int nFirstTime = PlayerPrefs.GetInt("IsThisTheFirstTimeTheGameHasBeenRan",-1);
 		// The -1 default means the key has never been written on this device.
-		if(bFirstTime == -1)
+		if(nFirstTime == -1)
 		{
 			// PlayerPrefs doesn't know about this player, assume it's a fresh installation
 			bNewPlayer = true;

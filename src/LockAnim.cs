@@ -69,7 +69,7 @@ public class LockAnim : MonoBehaviour
 	void Awake()
 	{
 		// This is the rest rotation that RotateZero restores.
-		orig = new Quaternion( transform.rotation.x, transform.rotation.y, transform.rotation.z, transform.rotation.w );
+		orig = transform.rotation;
 	}
 
 	void Start()

@@ -119,7 +119,7 @@ public class MenuManger : MonoBehaviour {
 			DisableResumeGame();
 		}
 		
-		GameObject.Find("Tutorial").renderer.material.mainTexture = ttTutorialScreens[0] as Texture;
+		GameObject.Find("Tutorial").renderer.material.mainTexture = ttTutorialScreens[0];
 		nTutorialCount = 0;
 		
 		fTimeSpent = 0;
@@ -201,7 +201,7 @@ public class MenuManger : MonoBehaviour {
 		if(!GameObject.Find("Tutorial").renderer.enabled)
 		{
 			nTutorialCount = 0;
-			GameObject.Find("Tutorial").renderer.material.mainTexture = ttTutorialScreens[nTutorialCount] as Texture;
+			GameObject.Find("Tutorial").renderer.material.mainTexture = ttTutorialScreens[nTutorialCount];
 		}
 		
 		ProcessTouchInput();
@@ -376,13 +376,13 @@ public class MenuManger : MonoBehaviour {
 						nTutorialCount = 0;
 					}
 					
-					GameObject.Find("Tutorial").renderer.material.mainTexture = ttTutorialScreens[nTutorialCount] as Texture;
+					GameObject.Find("Tutorial").renderer.material.mainTexture = ttTutorialScreens[nTutorialCount];
 					break;
 				case "Prev":
 					if((--nTutorialCount) < 0)
 						nTutorialCount = 0;
 					
-					GameObject.Find("Tutorial").renderer.material.mainTexture = ttTutorialScreens[nTutorialCount] as Texture;
+					GameObject.Find("Tutorial").renderer.material.mainTexture = ttTutorialScreens[nTutorialCount];
 					break;
 				}
 			}
@@ -443,9 +443,7 @@ public class MenuManger : MonoBehaviour {
 		if(background != null)
 			GUI.skin.button.normal.background = background;
 		
-		bool didTap = false;
-
-		didTap = GUI.Button(drawRect, btnTexture);
+		bool didTap = GUI.Button(drawRect, btnTexture);
 		GUI.skin.button.normal.background = null;
 		
 		GUI.Button(drawRect, content);
@@ -466,11 +464,11 @@ public class MenuManger : MonoBehaviour {
 	{
 		if(s == "OF")
 		{
-			GameObject.Find("OptionsButtons").renderer.material.mainTexture = ttBackground_OF as Texture;
+			GameObject.Find("OptionsButtons").renderer.material.mainTexture = ttBackground_OF;
 		}
 		else if(s == "GC")
 		{
-			GameObject.Find("OptionsButtons").renderer.material.mainTexture = ttBackground_GC as Texture;
+			GameObject.Find("OptionsButtons").renderer.material.mainTexture = ttBackground_GC;
 		}
 	}
 	

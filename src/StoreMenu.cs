@@ -54,13 +54,13 @@ public class StoreMenu : MonoBehaviour {
 					GameObject.Find("SceneManager").BroadcastMessage("UnPause");
 					// Hiding renderers and colliders keeps the pop-up object in place while
 					// stopping it from drawing or catching raycasts.
-					foreach(Renderer personRenderer in goShopPopUp.GetComponentsInChildren<Renderer>())
+					foreach(Renderer popUpRenderer in goShopPopUp.GetComponentsInChildren<Renderer>())
 					{
-						personRenderer.enabled = false;
+						popUpRenderer.enabled = false;
 					}
-					foreach(Collider personCollider in goShopPopUp.GetComponentsInChildren<Collider>())
+					foreach(Collider popUpCollider in goShopPopUp.GetComponentsInChildren<Collider>())
 					{
-						personCollider.enabled = false;
+						popUpCollider.enabled = false;
 					}
 					break;
 					
@@ -106,13 +106,13 @@ public class StoreMenu : MonoBehaviour {
 		// colliders.
 		this.enabled = true;
 		GameObject.Find("SceneManager").BroadcastMessage("Pause");
-		foreach(Renderer personRenderer in goShopPopUp.GetComponentsInChildren<Renderer>())
+		foreach(Renderer popUpRenderer in goShopPopUp.GetComponentsInChildren<Renderer>())
 		{
-			personRenderer.enabled = true;
+			popUpRenderer.enabled = true;
 		}
-		foreach(Collider personCollider in goShopPopUp.GetComponentsInChildren<Collider>())
+		foreach(Collider popUpCollider in goShopPopUp.GetComponentsInChildren<Collider>())
 		{
-			personCollider.enabled = true;
+			popUpCollider.enabled = true;
 		}
 	}
 	

@@ -42,9 +42,7 @@ public class TapjoyPointChecker : MonoBehaviour {
 	void AddPointsToGame(int _amount)
 	{
 		// Adds to the game's queue instead of replacing it, so repeated credits add up.
-		int val = GameObject.Find("SceneManager").GetComponent<MainGameScript>().PointsQueued;
-		val += _amount;
-		GameObject.Find("SceneManager").GetComponent<MainGameScript>().PointsQueued = val;
+		GameObject.Find("SceneManager").GetComponent<MainGameScript>().PointsQueued += _amount;
 	}
 	
 	IEnumerator CheckPointAmount()

@@ -109,16 +109,16 @@ public class TutorialObject : MonoBehaviour
 							o.GetComponentInChildren<BoxCollider>().enabled = false;
 						}
 						
-						Renderer[] renderers = o.GetComponentsInChildren<Renderer>() as Renderer[];
-						foreach (Renderer Renderers in renderers) 
+						Renderer[] renderers = o.GetComponentsInChildren<Renderer>();
+						foreach (Renderer r in renderers) 
 						{
-							Renderers.enabled = false;
+							r.enabled = false;
 						}
 						
-						Collider[] colliders = o.GetComponentsInChildren<Collider>() as Collider[];
-						foreach (Collider Colliders in colliders) 
+						Collider[] colliders = o.GetComponentsInChildren<Collider>();
+						foreach (Collider c in colliders) 
 						{
-							Colliders.enabled = false;
+							c.enabled = false;
 						}
 						o.GetComponentInChildren<TutorialObject>().enabled = false;
 					}

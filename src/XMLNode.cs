@@ -60,7 +60,7 @@ public class XMLNode : Hashtable {
 				result = node[nodeTree[i]];
 				if(result is ArrayList) {
 					// A plain ArrayList that is not an XMLNodeList throws here.
-					nodeList = (XMLNodeList) (result as ArrayList);
+					nodeList = (XMLNodeList) result;
 					isNodeList = true;
 				} else {
 					// Any non-list value, or null when missing, ends the walk and later segments
